@@ -10,8 +10,7 @@ namespace SFML.System
 {
     public struct Vector2f
     {
-        public float X;
-        public float Y;
+        public float X, Y;
         public Vector2f(float x, float y)
         {
             X = x;
@@ -20,22 +19,18 @@ namespace SFML.System
     }
     public struct Vector2u
     {
-        public uint X;
-        public uint Y;
+        public uint X, Y;
     }
     public struct Vector2i
     {
-        public int X;
-        public int Y;
+        public int X, Y;
     }
 }
 namespace SFML.Window
 {
     public struct VideoMode
     {
-        public uint Width;
-        public uint Height;
-        public uint BitsPerPixel;
+        public uint Width, Height, BitsPerPixel;
         public VideoMode(uint width, uint height, uint bitsPerPixel)
         {
             Width = width;
@@ -57,8 +52,7 @@ namespace SFML.Window
             Left = 71,
             Right = 72
         }
-        [DllImport("csfml-window", EntryPoint = "sfKeyboard_isKeyPressed")]
-        public static extern bool IsKeyPressed(Key key);
+        [DllImport("csfml-window", EntryPoint = "sfKeyboard_isKeyPressed")] public static extern bool IsKeyPressed(Key key);
     }
     public static class Mouse
     {
@@ -67,19 +61,13 @@ namespace SFML.Window
             Left,
             Right
         }
-        [DllImport("csfml-window", EntryPoint = "sfMouse_isButtonPressed")]
-        public static extern bool IsButtonPressed(Button button);
-        public static Vector2i GetPosition(RenderWindow window)
-        {
-            return sfMouse_getPositionRenderWindow(window.CPointer);
-        }
-        [DllImport("csfml-graphics")]
-        static extern Vector2i sfMouse_getPositionRenderWindow(IntPtr window);
+        [DllImport("csfml-window", EntryPoint = "sfMouse_isButtonPressed")] public static extern bool IsButtonPressed(Button button);
+        public static Vector2i GetPosition(RenderWindow window) => sfMouse_getPositionRenderWindow(window.CPointer);
+        [DllImport("csfml-graphics")] static extern Vector2i sfMouse_getPositionRenderWindow(IntPtr window);
     }
     public class SizeEventArgs : EventArgs
     {
-        public uint Width;
-        public uint Height;
+        public uint Width, Height;
     }
     public class MouseWheelEventArgs : EventArgs
     {
@@ -90,10 +78,7 @@ namespace SFML.Graphics
 {
     public struct Color
     {
-        public byte R;
-        public byte G;
-        public byte B;
-        public byte A;
+        public byte R, G, B, A;
         public Color(byte r, byte g, byte b)
         {
             R = r;
@@ -114,14 +99,8 @@ namespace SFML.Graphics
             if (CPointer == IntPtr.Zero || !IsOpen)
                 throw new Exception("Failed to create the window");
         }
-        public bool IsOpen
-        {
-            get { return sfRenderWindow_isOpen(CPointer); }
-        }
-        public Vector2u Size
-        {
-            get { return sfRenderWindow_getSize(CPointer); }
-        }
+        public bool IsOpen => sfRenderWindow_isOpen(CPointer);
+        public Vector2u Size => sfRenderWindow_getSize(CPointer);
         // Raises the handlers of each pending event; the array holds one sfEvent, its type first.
         public void DispatchEvents()
         {
@@ -136,56 +115,24 @@ namespace SFML.Graphics
                     MouseWheelMoved?.Invoke(this, new MouseWheelEventArgs { Delta = e[1] });
             }
         }
-        public void SetFramerateLimit(uint limit)
-        {
-            sfRenderWindow_setFramerateLimit(CPointer, limit);
-        }
-        public void Clear(Color color)
-        {
-            sfRenderWindow_clear(CPointer, color);
-        }
-        public void Draw(RectangleShape shape)
-        {
-            sfRenderWindow_drawRectangleShape(CPointer, shape.CPointer, IntPtr.Zero);
-        }
-        public void Display()
-        {
-            sfRenderWindow_display(CPointer);
-        }
-        public void Close()
-        {
-            sfRenderWindow_close(CPointer);
-        }
-        public void SetTitle(string title)
-        {
-            sfRenderWindow_setTitle(CPointer, title);
-        }
-        public void SetView(View view)
-        {
-            sfRenderWindow_setView(CPointer, view.CPointer);
-        }
-        [DllImport("csfml-graphics")]
-        static extern IntPtr sfRenderWindow_create(VideoMode mode, string title, uint style, IntPtr settings);
-        [DllImport("csfml-graphics")]
-        static extern bool sfRenderWindow_isOpen(IntPtr window);
-        [DllImport("csfml-graphics")]
-        static extern Vector2u sfRenderWindow_getSize(IntPtr window);
-        [DllImport("csfml-graphics")]
-        static extern bool sfRenderWindow_pollEvent(IntPtr window, [Out] int[] e);
-        [DllImport("csfml-graphics")]
-        static extern void sfRenderWindow_setFramerateLimit(IntPtr window, uint limit);
-        [DllImport("csfml-graphics")]
-        static extern void sfRenderWindow_clear(IntPtr window, Color color);
-        [DllImport("csfml-graphics")]
-        static extern void sfRenderWindow_drawRectangleShape(IntPtr window, IntPtr shape, IntPtr states);
-        [DllImport("csfml-graphics")]
-        static extern void sfRenderWindow_display(IntPtr window);
-        [DllImport("csfml-graphics")]
-        static extern void sfRenderWindow_close(IntPtr window);
-        [DllImport("csfml-graphics")]
-        static extern void sfRenderWindow_setTitle(IntPtr window, string title);
-        [DllImport("csfml-graphics")]
-        static extern void sfRenderWindow_setView(IntPtr window, IntPtr view);
+        public void SetFramerateLimit(uint limit) => sfRenderWindow_setFramerateLimit(CPointer, limit);
+        public void Clear(Color color) => sfRenderWindow_clear(CPointer, color);
+        public void Draw(RectangleShape shape) => sfRenderWindow_drawRectangleShape(CPointer, shape.CPointer, IntPtr.Zero);
+        public void Display() => sfRenderWindow_display(CPointer);
+        public void Close() => sfRenderWindow_close(CPointer);
+        public void SetTitle(string title) => sfRenderWindow_setTitle(CPointer, title);
+        public void SetView(View view) => sfRenderWindow_setView(CPointer, view.CPointer);
+        [DllImport("csfml-graphics")] static extern IntPtr sfRenderWindow_create(VideoMode mode, string title, uint style, IntPtr settings);
+        [DllImport("csfml-graphics")] static extern bool sfRenderWindow_isOpen(IntPtr window);
+        [DllImport("csfml-graphics")] static extern Vector2u sfRenderWindow_getSize(IntPtr window);
+        [DllImport("csfml-graphics")] static extern bool sfRenderWindow_pollEvent(IntPtr window, [Out] int[] e);
+        [DllImport("csfml-graphics")] static extern void sfRenderWindow_setFramerateLimit(IntPtr window, uint limit);
+        [DllImport("csfml-graphics")] static extern void sfRenderWindow_clear(IntPtr window, Color color);
+        [DllImport("csfml-graphics")] static extern void sfRenderWindow_drawRectangleShape(IntPtr window, IntPtr shape, IntPtr states);
+        [DllImport("csfml-graphics")] static extern void sfRenderWindow_display(IntPtr window);
+        [DllImport("csfml-graphics")] static extern void sfRenderWindow_close(IntPtr window);
+        [DllImport("csfml-graphics")] static extern void sfRenderWindow_setTitle(IntPtr window, string title);
+        [DllImport("csfml-graphics")] static extern void sfRenderWindow_setView(IntPtr window, IntPtr view);
     }
     public class Image
     {
@@ -196,60 +143,42 @@ namespace SFML.Graphics
             if (CPointer == IntPtr.Zero)
                 throw new Exception("Failed to load image " + path);
         }
-        ~Image()
-        {
-            sfImage_destroy(CPointer);
-        }
-        [DllImport("csfml-graphics")]
-        static extern IntPtr sfImage_createFromFile(string path);
-        [DllImport("csfml-graphics")]
-        static extern void sfImage_destroy(IntPtr image);
+        ~Image() => sfImage_destroy(CPointer);
+        [DllImport("csfml-graphics")] static extern IntPtr sfImage_createFromFile(string path);
+        [DllImport("csfml-graphics")] static extern void sfImage_destroy(IntPtr image);
     }
     public class Texture
     {
         internal IntPtr CPointer;
-        public Texture(Image image)
-        {
-            CPointer = sfTexture_createFromImage(image.CPointer, IntPtr.Zero);
-        }
-        public Vector2u Size
-        {
-            get { return sfTexture_getSize(CPointer); }
-        }
-        [DllImport("csfml-graphics")]
-        static extern IntPtr sfTexture_createFromImage(IntPtr image, IntPtr area);
-        [DllImport("csfml-graphics")]
-        static extern Vector2u sfTexture_getSize(IntPtr texture);
+        public Texture(Image image) => CPointer = sfTexture_createFromImage(image.CPointer, IntPtr.Zero);
+        public Vector2u Size => sfTexture_getSize(CPointer);
+        [DllImport("csfml-graphics")] static extern IntPtr sfTexture_createFromImage(IntPtr image, IntPtr area);
+        [DllImport("csfml-graphics")] static extern Vector2u sfTexture_getSize(IntPtr texture);
     }
     public class RectangleShape
     {
         internal IntPtr CPointer = sfRectangleShape_create();
         Texture texture;
-        Vector2f size;
-        Vector2f position;
+        Vector2f size, position;
         public Texture Texture
         {
-            get { return texture; }
+            get => texture;
             set { texture = value; sfRectangleShape_setTexture(CPointer, value.CPointer, true); }
         }
         public Vector2f Size
         {
-            get { return size; }
+            get => size;
             set { size = value; sfRectangleShape_setSize(CPointer, value); }
         }
         public Vector2f Position
         {
-            get { return position; }
+            get => position;
             set { position = value; sfRectangleShape_setPosition(CPointer, value); }
         }
-        [DllImport("csfml-graphics")]
-        static extern IntPtr sfRectangleShape_create();
-        [DllImport("csfml-graphics")]
-        static extern void sfRectangleShape_setTexture(IntPtr shape, IntPtr texture, bool resetRect);
-        [DllImport("csfml-graphics")]
-        static extern void sfRectangleShape_setSize(IntPtr shape, Vector2f size);
-        [DllImport("csfml-graphics")]
-        static extern void sfRectangleShape_setPosition(IntPtr shape, Vector2f position);
+        [DllImport("csfml-graphics")] static extern IntPtr sfRectangleShape_create();
+        [DllImport("csfml-graphics")] static extern void sfRectangleShape_setTexture(IntPtr shape, IntPtr texture, bool resetRect);
+        [DllImport("csfml-graphics")] static extern void sfRectangleShape_setSize(IntPtr shape, Vector2f size);
+        [DllImport("csfml-graphics")] static extern void sfRectangleShape_setPosition(IntPtr shape, Vector2f position);
     }
     public class View
     {
@@ -259,11 +188,8 @@ namespace SFML.Graphics
             sfView_setCenter(CPointer, center);
             sfView_setSize(CPointer, size);
         }
-        [DllImport("csfml-graphics")]
-        static extern IntPtr sfView_create();
-        [DllImport("csfml-graphics")]
-        static extern void sfView_setCenter(IntPtr view, Vector2f center);
-        [DllImport("csfml-graphics")]
-        static extern void sfView_setSize(IntPtr view, Vector2f size);
+        [DllImport("csfml-graphics")] static extern IntPtr sfView_create();
+        [DllImport("csfml-graphics")] static extern void sfView_setCenter(IntPtr view, Vector2f center);
+        [DllImport("csfml-graphics")] static extern void sfView_setSize(IntPtr view, Vector2f size);
     }
 }
