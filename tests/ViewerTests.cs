@@ -93,9 +93,10 @@ public class ViewerTests : IDisposable
     public void NoFileShowsTheAssociationBoxAndOkEndsTheProgram()
     {
         app = Start("mono", Exe);
-        Xdotool($"windowfocus {ShownBox()} key Return");
+        string box = ShownBox();
+        Assert.Equal("", Xdotool("search --onlyvisible --classname ^mono$"));
+        Xdotool($"windowfocus {box} key Return");
         Assert.True(Until(() => app.HasExited, e => e));
-        Assert.Equal("", Xdotool("search --classname ^mono$"));
     }
 
     [Fact]
