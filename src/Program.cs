@@ -57,40 +57,42 @@ namespace rallarix
                 // Clear screen
                 app.Clear(new Color(64, 64, 64));
 
-                if (Keyboard.IsKeyPressed(Keyboard.Key.Escape))
+                // Keys and buttons are read desktop-wide, so they count only in focus.
+                bool focus = app.HasFocus();
+                if (focus && Keyboard.IsKeyPressed(Keyboard.Key.Escape))
                 {
                     // Closing ends the loop, because IsOpen is checked on the next iteration.
                     app_Closed(null, null);
                 }
-                if (Mouse.IsButtonPressed(Mouse.Button.Right))
+                if (focus && Mouse.IsButtonPressed(Mouse.Button.Right))
                 {
                     MessageBox.Show("Teltavel TGA viewer\n\nby Alex Rowan\nstudio.example\n\nLeft/Right arrow = next picture\nLeft-click = next picture (click left side of screen to view previous image)\nESC = exit", "Teltavel TGA viewer");
                 }
                 bool left = false;
-                if (Mouse.IsButtonPressed(Mouse.Button.Left) && Mouse.GetPosition(app).X < app.Size.X / 2)
+                if (focus && Mouse.IsButtonPressed(Mouse.Button.Left) && Mouse.GetPosition(app).X < app.Size.X / 2)
                 {
                     left = true;
                 }
                 bool right = false;
-                if (Mouse.IsButtonPressed(Mouse.Button.Left) && Mouse.GetPosition(app).X > app.Size.X / 2)
+                if (focus && Mouse.IsButtonPressed(Mouse.Button.Left) && Mouse.GetPosition(app).X > app.Size.X / 2)
                 {
                     right = true;
                 }
                 // Scrolling down gives a negative delta and moves forward; scrolling up moves
                 // back. A click exactly on the centre column sets neither left nor right, so it
                 // does nothing.
-                if ((Keyboard.IsKeyPressed(Keyboard.Key.Right) || right || mousescroll < 0) && isreleased)
+                if ((focus && Keyboard.IsKeyPressed(Keyboard.Key.Right) || right || mousescroll < 0) && isreleased)
                 {
                     isreleased = false;                         // this is here to make sure that the user releases (and doesn't hold down) the left/right key
                     index++;
-                    // Wraps from the last file to the first; line 94 does the reverse.
+                    // Wraps from the last file to the first; line 99 does the reverse.
                     if (index > files.Length - 1)
                     {
                         index = 0;
                     }
                     shape = LoadImage(files[index]);
                 }
-                else if ((Keyboard.IsKeyPressed(Keyboard.Key.Left) || left || mousescroll > 0) && isreleased)
+                else if ((focus && Keyboard.IsKeyPressed(Keyboard.Key.Left) || left || mousescroll > 0) && isreleased)
                 {
                     isreleased = false;                         // this is here to make sure that the user releases (and doesn't hold down) the left/right key
                     index--;

@@ -101,6 +101,7 @@ namespace SFML.Graphics
         }
         public bool IsOpen => sfRenderWindow_isOpen(CPointer);
         public Vector2u Size => sfRenderWindow_getSize(CPointer);
+        public bool HasFocus() => sfRenderWindow_hasFocus(CPointer);
         // Raises the handlers of each pending event; the array holds one sfEvent, its type first.
         public void DispatchEvents()
         {
@@ -125,6 +126,7 @@ namespace SFML.Graphics
         [DllImport("csfml-graphics")] static extern IntPtr sfRenderWindow_create(VideoMode mode, string title, uint style, IntPtr settings);
         [DllImport("csfml-graphics")] static extern bool sfRenderWindow_isOpen(IntPtr window);
         [DllImport("csfml-graphics")] static extern Vector2u sfRenderWindow_getSize(IntPtr window);
+        [DllImport("csfml-graphics")] static extern bool sfRenderWindow_hasFocus(IntPtr window);
         [DllImport("csfml-graphics")] static extern bool sfRenderWindow_pollEvent(IntPtr window, [Out] int[] e);
         [DllImport("csfml-graphics")] static extern void sfRenderWindow_setFramerateLimit(IntPtr window, uint limit);
         [DllImport("csfml-graphics")] static extern void sfRenderWindow_clear(IntPtr window, Color color);

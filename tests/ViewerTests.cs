@@ -1,5 +1,5 @@
-// Runs the built viewer as a user does, under the X display that the test command gives
-// (xvfb-run): xdotool drives it and reads its titles, ImageMagick's import reads its pixels.
+// Runs the built viewer as a user does, under xvfb-run: xdotool drives it and reads its
+// titles, ImageMagick's import reads its pixels.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -128,6 +128,9 @@ public class ViewerTests : IDisposable
         Assert.Equal(third, Step("click 4", ""));
         Assert.Equal(first, Step("mousemove --window W 600 300 mousedown 1", "mouseup 1"));
         Assert.Equal(third, Step("mousemove --window W 200 300 mousedown 1", "mouseup 1"));
+        Start("mono", Exe);
+        Xdotool($"windowfocus {ShownBox()} keydown Right sleep 0.5 keyup Right");
+        Assert.Equal(third, Title());
     }
 
     [Fact]
@@ -163,7 +166,7 @@ public class ViewerTests : IDisposable
     {
         File.WriteAllText(Path.Combine(dir, "bad.tga"), "not a picture");
         Open(Path.Combine(dir, "bad.tga"));
-        Xdotool($"windowfocus {ShownBox()} key Return");
+        Xdotool($"windowfocus {ShownBox()} key Return windowfocus W");
         Assert.Equal("", Title());
         Shows(Grey, 400, 300);
         Assert.Contains("             (", Step("keydown Right", "keyup Right"));
