@@ -14,8 +14,7 @@ namespace rallarix
         int mousescroll;
         static void Main(string[] args)
         {
-            Program x = new Program();
-            x.Go(args);
+            new Program().Go(args);
         }
         public void Go(string[] args)
         {
