@@ -151,7 +151,7 @@ namespace rallarix
         private RectangleShape ResizeImage(RectangleShape shape)
         {
             // Fit the shape to the window (and center)
-            float ratio = (float)app.Size.X / (float)shape.Texture.Size.X;
+            float ratio = (float)app.Size.X / shape.Texture.Size.X;
 
             // Fit to width first; if the scaled height would overflow, fit to height instead.
             // Example: a 400x400 image in an 800x600 window gives ratio 2, height 800 > 600, so
@@ -163,7 +163,7 @@ namespace rallarix
                 shape.Position = new SFML.System.Vector2f(0, pady / 2);
                 return shape;
             }
-            ratio = (float)app.Size.Y / (float)shape.Texture.Size.Y;
+            ratio = (float)app.Size.Y / shape.Texture.Size.Y;
             shape.Size = new SFML.System.Vector2f(shape.Texture.Size.X * ratio, shape.Texture.Size.Y * ratio);
             float padx = app.Size.X - shape.Size.X;
             shape.Position = new SFML.System.Vector2f(padx / 2, 0);
