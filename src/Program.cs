@@ -84,7 +84,7 @@ namespace rallarix
                 {
                     isreleased = false;                         // this is here to make sure that the user releases (and doesn't hold down) the left/right key
                     index++;
-                    // Wraps from the last file to the first; line 99 does the reverse.
+                    // Wraps from the last file to the first; the step back below does the reverse.
                     if (index > files.Length - 1)
                     {
                         index = 0;
