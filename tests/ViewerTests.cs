@@ -129,7 +129,7 @@ public class ViewerTests : IDisposable
         Assert.Equal(first, Step("mousemove --window W 600 300 mousedown 1", "mouseup 1"));
         Assert.Equal(third, Step("mousemove --window W 200 300 mousedown 1", "mouseup 1"));
         Start("mono", Exe);
-        Xdotool($"windowfocus {ShownBox()} keydown Right sleep 0.5 keyup Right");
+        Xdotool($"windowfocus {ShownBox()} sleep 0.3 keydown Right sleep 0.5 keyup Right");
         Assert.Equal(third, Title());
     }
 
