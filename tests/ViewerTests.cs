@@ -9,7 +9,7 @@ using Xunit;
 
 public class ViewerTests : IDisposable
 {
-    const string Grey = "#404040", Red = "#FF0000";
+    const string Grey = "#404040", Red = "#FF0000", Viewer = "search --onlyvisible --classname ^mono$", Box = "search --onlyvisible --name ^Teltavel.TGA.viewer$";
     static readonly string Exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Program.exe");
     readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
     readonly List<Process> started = new List<Process>();
@@ -29,6 +29,7 @@ public class ViewerTests : IDisposable
         foreach (Process p in started)
             if (!p.HasExited)
                 p.Kill();
+        Until(() => Xdotool(Viewer) + Xdotool(Box), w => w == "");
         Directory.Delete(dir, true);
     }
 
@@ -59,7 +60,7 @@ public class ViewerTests : IDisposable
     void Open(string path)
     {
         app = Start("mono", Exe + " " + path);
-        window = Until(() => Xdotool("search --onlyvisible --classname ^mono$"), w => w != "");
+        window = Until(() => Xdotool(Viewer), w => w != "");
     }
 
     string Title() => Xdotool("getwindowname W");
@@ -71,7 +72,7 @@ public class ViewerTests : IDisposable
 
     string ShownBox()
     {
-        string box = Until(() => Xdotool("search --onlyvisible --name ^Teltavel.TGA.viewer$"), b => b != "");
+        string box = Until(() => Xdotool(Box), b => b != "");
         Assert.NotEqual("", box);
         return box;
     }
@@ -94,7 +95,7 @@ public class ViewerTests : IDisposable
     {
         app = Start("mono", Exe);
         string box = ShownBox();
-        Assert.Equal("", Xdotool("search --onlyvisible --classname ^mono$"));
+        Assert.Equal("", Xdotool(Viewer));
         Xdotool($"windowfocus {box} key Return");
         Assert.True(Until(() => app.HasExited, e => e));
     }
@@ -107,7 +108,7 @@ public class ViewerTests : IDisposable
         Shows(Grey, 90, 300);
         Shows(Red, 110, 300);
         app.Kill();
-        Until(() => Xdotool("search --onlyvisible --classname ^mono$"), w => w == "");
+        Until(() => Xdotool(Viewer), w => w == "");
         Open("./b.tga");
         Assert.Equal("b.tga             (800x300)", Until(Title, t => t != ""));
         Shows(Grey, 400, 140);
